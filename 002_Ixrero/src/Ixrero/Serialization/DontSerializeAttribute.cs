@@ -1,0 +1,11 @@
+using System;
+
+namespace Ixrero.Serialization
+{
+    public class DontSerializeAttribute : Attribute
+    {
+        public DontSerializeAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+using Ixrero.Shared.Constants;
+using Thrust;
+
+namespace Thrust {
+public abstract class IFlightModel  {
+    
+    public IFlightModel() 
+    { 
+    
+    }
+
+    }
+}

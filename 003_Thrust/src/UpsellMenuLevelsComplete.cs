@@ -1,0 +1,87 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Net;
+using Microsoft.Xna.Framework.Storage;
+using System.IO;
+using SwfSharp;
+using SwfSharp.XNA;
+using Thrust.Source;
+
+namespace Thrust
+{
+    //////////////////////////////////////////////////////////////
+    // UpsellMenu 
+    //////////////////////////////////////////////////////////////
+    // shown at end of menu system
+    //  
+
+    public class UpsellMenuLevelsComplete : IMenuScreen
+    {
+        protected Texture2D[] OverlayImageTexture;
+        protected int m_currentSelection;
+
+        private IRenderer m_hbgLogoRenderer;
+        private IRoot m_hbfLogo;
+
+        protected int m_highlightTimer = 0;
+
+        public UpsellMenuLevelsComplete() : base()
+        {
+        }
+
+        ~UpsellMenuLevelsComplete()
+        {
+        }
+
+        public override void LoadContent()
+        {
+            m_hbgLogoRenderer = new Renderer(Game1.Instance);
+
+            m_hbfLogo = SwfTemplate.LoadSwf(Path.Combine(Game1.Instance.Content.RootDirectory, "Upsells\\Upsell_Final.swf")).Create(m_hbgLogoRenderer);
+
+            backgroundTexture = null;
+
+            base.LoadContent();
+        }
+
+        protected override void DrawInternal()
+        {
+            m_hbfLogo.Draw();
+
+            if (m_video != null)
+            {
+                m_video.Draw(spriteBatch);
+            }
+        }
+        private ImageSequence m_video;
+        protected override Game1.MenuState UpdateInternal(GameTime gameTime)
+        {
+            Game1.MenuState ret = Game1.MenuState.MenuState_None;
+
+            m_hbfLogo.IsPlaying = (m_hbfLogo.CurrentFrame < m_hbfLogo.Definition.Frames.Count - 1);
+
+            
+
+            if (m_video != null)
+            {
+                m_video.Update(gameTime);
+            }
+            m_hbfLogo.Update(((float)gameTime.ElapsedGameTime.TotalSeconds));
+
+            if (PressedSelect())
+            {
+                GameWork.Instance.SoundBank.PlayCue("MenuBack");
+                GameWork.Instance.PurchaseGame(Game1.Instance.ActivePlayer);
+            }
+            else if (PressedBack())
+            {
+                ret = Game1.MenuState.MenuState_LevelSelect;
+            }
+            return ret;
+        }
+    }
+}

@@ -126,7 +126,7 @@ namespace Ixrero
                 if (newRecord.GetKeyIdentifier() == record.GetKeyIdentifier())
                 {
                     recordExists = true;
-                    if (newRecord.CompareTo(record) <= 0)
+                    if (newRecord.CompareTo(record) >= 0)
                         //check if the new score is equal or worse than the old one
                         break;
                     else

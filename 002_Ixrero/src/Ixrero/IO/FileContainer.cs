@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
 using System.IO.Compression;
 using Microsoft.Xna.Framework;
+using Ixrero.Threading;
 
 namespace Ixrero.IO
 {

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using Ixrero;
+using Xunit;
+
+namespace Tests.Ixrero
+{
+    public class HighscoresTableTests
+    {
+        private static string[] Names(IEnumerable<BasicHighscore> scores)
+        {
+            return scores.Select(s => s.Name + ":" + s.Score).ToArray();
+        }
+
+        [Fact]
+        public void KeepsOneBestScorePerPlayerPerTableClippedAndRaisesChanged()
+        {
+            var table = new HighscoresTable<string, BasicHighscore>(3, 2);
+            int changes = 0;
+            table.HighscoresChanged += (s, e) => ++changes;
+
+            table.AddHighscore("level1", "ann", new BasicHighscore(10));
+            table.AddHighscore("level1", "bob", new BasicHighscore(20));
+            table.AddHighscore("level1", "ann", new BasicHighscore(5));
+            table.AddHighscore("level1", "ann", new BasicHighscore(30));
+            table.AddHighscore("level1", "cid", new BasicHighscore(1));
+            table.AddHighscore("level2", "dan", new BasicHighscore(7));
+
+            Assert.Equal(new[] { "ann:30", "bob:20" }, Names(table.GetLocalHighscores("level1")));
+            Assert.Equal(new[] { "ann:30", "bob:20", "cid:1" }, Names(table.GetGlobalHighscores("level1")));
+            Assert.Equal(2, table.GetLocalHighscoresCount("level1"));
+            Assert.Equal(3, table.GetGlobalHighscoresCount("level1"));
+            Assert.Equal(new[] { "dan:7" }, Names(table.GetCombinedHighscores("level2")));
+            Assert.Empty(table.GetLocalHighscores("level3"));
+            Assert.Equal(5, changes);
+        }
+
+        [Fact]
+        public void EqualScoresKeepTheOlderFirstAndCombinedDropsOnlySameSideRepeats()
+        {
+            var table = new HighscoresTable<string, BasicHighscore>(10, 10);
+            table.AddHighscore("t", "first", new BasicHighscore(10));
+            System.Threading.Thread.Sleep(20);
+            table.AddHighscore("t", "second", new BasicHighscore(10));
+            table.Debug_AddGlobalHighscore("t", "remote", new BasicHighscore(15));
+            table.Debug_AddGlobalHighscore("t", "first", new BasicHighscore(12));
+
+            Assert.Equal(new[] { "first:10", "second:10" }, Names(table.GetLocalHighscores("t")));
+            // a local score stands beside the same player's better global one; the local copy in the global table goes
+            Assert.Equal(new[] { "remote:15", "first:12", "first:10", "second:10" }, Names(table.GetCombinedHighscores("t")));
+            Assert.Equal(4, table.GetCombinedHighscoresCount("t"));
+        }
+    }
+}

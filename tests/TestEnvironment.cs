@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using Ixrero;
-using Microsoft.Xna.Framework;
+using System.Linq;
+using Thrust;
 using Xunit;
 
 // the stand-ins' devices, guide and sessions are process-wide, as on a console
@@ -9,25 +9,29 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Points the storage stand-in at a temporary folder and makes the one IxreroGame that FileContainer needs.</summary>
+    /// <summary>
+    /// Points the storage stand-in at a temporary folder, and makes the one game (an IxreroGame) that
+    /// the library's file containers and the game's screens need; Play starts it with typed input.
+    /// </summary>
     public static class TestEnvironment
     {
         public static readonly string Root = Path.Combine(Path.GetTempPath(), "thrust-tests-" + Guid.NewGuid().ToString("N"));
-        private static IxreroGame s_game;
+        private static Game1 s_game;
 
         static TestEnvironment()
         {
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", Path.Combine(Root, "storage"));
+            Environment.CurrentDirectory = AppContext.BaseDirectory;
         }
 
-        public static IxreroGame Game
+        public static Game1 Game
         {
             get
             {
                 lock (Root)
                 {
-                    return s_game ?? (s_game = new LibraryGame());
+                    return s_game ?? (s_game = new Game1());
                 }
             }
         }
@@ -39,10 +43,31 @@ namespace Tests
             return path;
         }
 
-        private class LibraryGame : IxreroGame
+        /// <summary>Starts the game, types the lines (after the logo) and returns what it printed.</summary>
+        public static string Play(params string[] lines)
         {
-            protected override void HBDraw(GameTime gameTime) { }
-            protected override void HBUpdate(GameTime gameTime) { }
+            Game1 game = Game;
+            TextReader oldInput = Microsoft.Xna.Framework.Game.Input;
+            TextWriter oldOutput = Microsoft.Xna.Framework.Game.Output;
+            var output = new StringWriter();
+            Microsoft.Xna.Framework.Game.Input = new StringReader(string.Join("\n", new[] { "30" }.Concat(lines)) + "\n");
+            Microsoft.Xna.Framework.Game.Output = output;
+            try
+            {
+                game.Run();
+            }
+            finally
+            {
+                Microsoft.Xna.Framework.Game.Input = oldInput;
+                Microsoft.Xna.Framework.Game.Output = oldOutput;
+            }
+            return output.ToString();
+        }
+
+        /// <summary>The screens printed, one after each line typed.</summary>
+        public static string[] Screens(string output)
+        {
+            return output.Split(new[] { "== frame " }, StringSplitOptions.RemoveEmptyEntries);
         }
     }
 }

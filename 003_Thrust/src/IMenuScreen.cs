@@ -486,7 +486,7 @@ namespace Thrust
 				    DrawUpsell(UpsellImages.UPSELL_MP_LEV_SELECT);
                 }
 
-                if (GameWork.Instance.Options.GameMode == GameWork.OptionsData.GameModeType.GAMEMODE_CHALLENGE)
+                if (GameWork.Instance.Options.GameMode == GameWork.OptionsData.GameModeType.GAMEMODE_TIME_TRIAL)
                 {
                     DrawUpsell(UpsellImages.UPSELL_SP_LEV_SELECT);
                 }

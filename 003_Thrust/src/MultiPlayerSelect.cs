@@ -324,7 +324,7 @@ namespace Thrust
                             {
                                 GameWork.Instance.Options.SetControlMode(i, GameWork.Instance.Options.GetControlMode(i) + 1);
                                 GameWork.Instance.SoundBank.PlayCue("MenuSelect");
-                                if ((int)GameWork.Instance.Options.GetControlMode(i) >= (int)GameWork.OptionsData.ControlModeType.COUNT_TYPES)
+                                if ((int)GameWork.Instance.Options.GetControlMode(i) >= (int)GameWork.OptionsData.ControlModeType.MODE_TOTAL)
                                     GameWork.Instance.Options.SetControlMode(i, GameWork.OptionsData.ControlModeType.TRIGGERS_REVERSED);
                             }
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Content;
 
 using Thrust.Source;
-using Ixrero.Social;
 
 
 namespace Thrust

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using Thrust.Source.GameWork;
+using static Thrust.Source.GameWork;
 
 namespace Thrust
 {
@@ -66,7 +66,7 @@ namespace Thrust
             }
             public void ToggleControls()
             {
-                if (m_controls >= OptionsData.ControlModeType.TRIGGERS_REVERSED)
+                if (m_controls >= OptionsData.ControlModeType.STICK_MODE)
                 {
                     m_controls = OptionsData.ControlModeType.TRIGGERS_REVERSED;
                 }
@@ -77,7 +77,7 @@ namespace Thrust
             }
             public void ToggleControlsBack()
             {
-                if (m_controls <= OptionsData.ControlModeType.STICK_MODE)
+                if (m_controls <= OptionsData.ControlModeType.TRIGGERS_REVERSED)
                 {
                     m_controls = OptionsData.ControlModeType.STICK_MODE;
                 }

@@ -92,6 +92,7 @@ namespace Microsoft.Xna.Framework
 
         public void Run()
         {
+            m_exiting = false;
             Initialize();
             string line;
             while (!m_exiting && (line = Input.ReadLine()) != null)

@@ -466,7 +466,7 @@ namespace Thrust.Source
 			if (container.FileExists(profilesFilePath))
 			{
 				// Get a Stream for the directory of saved games
-				Stream stream = container.OpenFile( "file", FileMode.Open );
+				Stream stream = container.OpenFile( profilesFilePath, FileMode.Open );
 				XmlReader reader = XmlReader.Create(stream);
 				if (reader != null)
 				{
@@ -506,12 +506,13 @@ namespace Thrust.Source
 		{
 			// Select and attempt to connect to the storage device
 			FileContainer container = new FileContainer(profilesContainer);
-			Stream stream = container.OpenFile( "file", FileMode.Create );
+			Stream stream = container.OpenFile( profilesFilePath, FileMode.Create );
 			XmlWriter writer = XmlWriter.Create(stream);
 			if (writer != null)
 			{
 				XmlSerializer x = new XmlSerializer(typeof(ProfileList));
 				x.Serialize(writer, m_profiles);
+				writer.Flush();
 				container.Save(false, true, false);
 				return true;
 			}

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.IO;
 using Microsoft.Xna.Framework.GamerServices;
+using static Thrust.Source.GameWork;
 
 namespace Thrust.Source
 {
 public class Tiers
 {
-    public const string TIER_XML = ("Content\\Tiers.xml");
-    public const string TIER_XML_TRIAL = ("Content\\TiersTrial.xml");
+    public const string TIER_XML = ("Content/Tiers.xml");
+    public const string TIER_XML_TRIAL = ("Content/TiersTrial.xml");
     static public Tiers instance;
 
     public class LevelInfo
@@ -186,7 +187,7 @@ public class Tiers
 
     public string GetNextLevelInTier(string current)
     {
-        if (GameWork.Instance.Options.GameMode == OptionsData.GameModeType.STORY)
+        if (GameWork.Instance.Options.GameMode == OptionsData.GameModeType.GAMEMODE_TIME_TRIAL)
         {
             bool found = false;
             foreach (var tier in tiers)

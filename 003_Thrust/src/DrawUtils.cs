@@ -1,0 +1,27 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Thrust
+{
+    public static class DrawUtils
+    {
+        // the camera looks down on the play field from in front of the screen
+        private static readonly Matrix m_view = Matrix.CreateLookAt(new Vector3(0, 0, 1000), Vector3.Zero, Vector3.Up);
+        private static readonly Matrix m_projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, 1280f / 720f, 1, 10000);
+
+        public static void DrawModel(Model model, Matrix world)
+        {
+            foreach (ModelMesh mesh in model.Meshes)
+            {
+                foreach (BasicEffect effect in mesh.Effects)
+                {
+                    effect.EnableDefaultLighting();
+                    effect.World = world;
+                    effect.View = m_view;
+                    effect.Projection = m_projection;
+                }
+                mesh.Draw();
+            }
+        }
+    }
+}

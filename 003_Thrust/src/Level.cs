@@ -1,0 +1,6 @@
+namespace Thrust
+{
+    public class Level
+    {
+    }
+}

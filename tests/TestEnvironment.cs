@@ -43,14 +43,20 @@ namespace Tests
             return path;
         }
 
-        /// <summary>Starts the game, types the lines (after the logo) and returns what it printed.</summary>
+        /// <summary>Starts the game, lets the logo play, types the lines and returns what it printed.</summary>
         public static string Play(params string[] lines)
+        {
+            return Start(new[] { "30" }.Concat(lines).ToArray());
+        }
+
+        /// <summary>Starts the game, types the lines and returns what it printed.</summary>
+        public static string Start(params string[] lines)
         {
             Game1 game = Game;
             TextReader oldInput = Microsoft.Xna.Framework.Game.Input;
             TextWriter oldOutput = Microsoft.Xna.Framework.Game.Output;
             var output = new StringWriter();
-            Microsoft.Xna.Framework.Game.Input = new StringReader(string.Join("\n", new[] { "30" }.Concat(lines)) + "\n");
+            Microsoft.Xna.Framework.Game.Input = new StringReader(string.Join("\n", lines) + "\n");
             Microsoft.Xna.Framework.Game.Output = output;
             try
             {

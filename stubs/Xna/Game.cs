@@ -170,6 +170,7 @@ namespace Microsoft.Xna.Framework
                 if (InputState.Vibration[pad, 0] != 0 || InputState.Vibration[pad, 1] != 0)
                     sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "rumble Pad{0} {1:0.##},{2:0.##}", pad + 1, InputState.Vibration[pad, 0], InputState.Vibration[pad, 1]));
             }
+            Array.Clear(InputState.Vibration, 0, InputState.Vibration.Length);
             Output.Write(sb.ToString());
             Output.Flush();
         }

@@ -29,6 +29,7 @@ namespace Microsoft.Xna.Framework.Input
         internal static HashSet<Keys> Keys = new HashSet<Keys>();
         internal static Buttons[] PadButtons = new Buttons[4];
         internal static float[,] PadAxes = new float[4, 6];
+        // the strongest rumble of each pad since the screen was last printed
         internal static float[,] Vibration = new float[4, 2];
 
         private static readonly string[] AxisNames = { "LeftTrigger", "RightTrigger", "LeftStickX", "LeftStickY", "RightStickX", "RightStickY" };
@@ -159,8 +160,8 @@ namespace Microsoft.Xna.Framework.Input
 
         public static bool SetVibration(PlayerIndex player, float leftMotor, float rightMotor)
         {
-            InputState.Vibration[(int)player, 0] = leftMotor;
-            InputState.Vibration[(int)player, 1] = rightMotor;
+            InputState.Vibration[(int)player, 0] = Math.Max(InputState.Vibration[(int)player, 0], leftMotor);
+            InputState.Vibration[(int)player, 1] = Math.Max(InputState.Vibration[(int)player, 1], rightMotor);
             return true;
         }
     }

@@ -9,8 +9,25 @@ using Xunit;
 
 namespace Tests.Ixrero
 {
-    public class LiveSharingTests
+    public class LiveSharingTests : IDisposable
     {
+        public LiveSharingTests()
+        {
+            // the game's own connection keeps out of these sessions
+            SetGameConnection(LiveShareConnection.AllowedConnection.None);
+        }
+
+        public void Dispose()
+        {
+            SetGameConnection(LiveShareConnection.AllowedConnection.Host | LiveShareConnection.AllowedConnection.Client);
+        }
+
+        private static void SetGameConnection(LiveShareConnection.AllowedConnection allowed)
+        {
+            if (TestEnvironment.Game.ShareConnection != null)
+                TestEnvironment.Game.ShareConnection.AllowedConnections = allowed;
+        }
+
         private class CountingProtocol : ILiveSharedDataProtocol
         {
             public int Sent;
@@ -59,6 +76,8 @@ namespace Tests.Ixrero
                 Assert.Equal(2, protocol.Received[1]);
 
                 SignedInGamer.SimulateSignOut(PlayerIndex.One);
+                Assert.Equal(0, OpenSessions());
+                host.Update();      // signed out, it looks for nothing more
                 Assert.Equal(0, OpenSessions());
             }
             finally

@@ -85,7 +85,7 @@ namespace Ixrero.LiveSharing
                     m_liveGamer = null;
 
                     if (m_session != null)
-                        m_session = null;
+                        Disconnect();
 
                     FindNewHostGamer();
                 }

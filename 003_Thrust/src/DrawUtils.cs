@@ -6,8 +6,8 @@ namespace Thrust
     public static class DrawUtils
     {
         // the camera looks down on the play field from in front of the screen
-        private static readonly Matrix m_view = Matrix.CreateLookAt(new Vector3(0, 0, 1000), Vector3.Zero, Vector3.Up);
-        private static readonly Matrix m_projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, 1280f / 720f, 1, 10000);
+        public static readonly Matrix View = Matrix.CreateLookAt(new Vector3(0, 0, 1000), Vector3.Zero, Vector3.Up);
+        public static readonly Matrix Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, 1280f / 720f, 1, 10000);
 
         public static void DrawModel(Model model, Matrix world)
         {
@@ -17,8 +17,8 @@ namespace Thrust
                 {
                     effect.EnableDefaultLighting();
                     effect.World = world;
-                    effect.View = m_view;
-                    effect.Projection = m_projection;
+                    effect.View = View;
+                    effect.Projection = Projection;
                 }
                 mesh.Draw();
             }

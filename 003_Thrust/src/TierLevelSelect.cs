@@ -65,6 +65,13 @@ namespace Thrust
                 return Game1.MenuState.MenuState_Main;
             }
 
+            if (PressedSelect() && m_levels.Count > 0)
+            {
+                GameWork.Instance.SoundBank.PlayCue("MenuOK");
+                GameWork.Instance.m_currentLevel = m_levels[m_currentSelection].FileName;
+                return Game1.MenuState.MenuState_RestartLevel;
+            }
+
             if (PressedDown())
             {
                 GameWork.Instance.SoundBank.PlayCue("MenuSelect");

@@ -276,7 +276,7 @@ namespace Microsoft.Xna.Framework.Net
         private static SignedInGamer CheckLive(IEnumerable<SignedInGamer> localGamers)
         {
             SignedInGamer gamer = localGamers.FirstOrDefault();
-            if (gamer == null || !gamer.IsSignedInToLive || Gamer.SignedInGamers[gamer.PlayerIndex] != gamer)
+            if (gamer == null || !gamer.IsSignedInToLive)
                 throw new GamerPrivilegeException("A gamer signed in to LIVE is needed for a LIVE session.");
             return gamer;
         }

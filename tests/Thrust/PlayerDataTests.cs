@@ -10,6 +10,7 @@ namespace Tests.Thrust
         [Fact]
         public void TheActivePlayersSettingsAreLoadedAppliedAndSavedWhenChanged()
         {
+            Assert.NotNull(TestEnvironment.Game);
             PersistentPlayerData saved = null;
             PersistentPlayerData.Load(PlayerIndex.Four, ref saved);
             Assert.Equal(PlayerIndex.Four, saved.GetPlayerId());

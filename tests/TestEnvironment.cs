@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Thrust;
+using Thrust.Source;
 using Xunit;
 
 // the stand-ins' devices, guide and sessions are process-wide, as on a console
@@ -68,6 +70,17 @@ namespace Tests
                 Microsoft.Xna.Framework.Game.Output = oldOutput;
             }
             return output.ToString();
+        }
+
+        /// <summary>A pad's saved settings: it flies in the control mode given and, for pad 1, has turned the controls hint off.</summary>
+        public static void PadFlies(PlayerIndex pad, GameWork.OptionsData.ControlModeType mode)
+        {
+            Assert.NotNull(Game);
+            GameWork.Instance.LoadPlayerData(pad);
+            GameWork.Instance.PlayerData.ControlMode = mode;
+            if (pad == PlayerIndex.One)
+                GameWork.Instance.PlayerData.DisableHint("Textures\\hint_controls");
+            GameWork.Instance.PlayerData.Save();
         }
 
         /// <summary>The screens printed, one after each line typed.</summary>

@@ -55,7 +55,6 @@ namespace Tests.Ixrero
         public void LFStackIsLastInFirstOut()
         {
             var stack = new LFStack<string>();
-            int item;
             stack.Push("a");
             stack.Push("b");
             string top;

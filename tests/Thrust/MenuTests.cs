@@ -84,8 +84,7 @@ namespace Tests.Thrust
         public void MultiPlayerSelectJoinsPadsAndSetsTheirControlsAndRumble()
         {
             var options = GameWork.Instance.Options;
-            options.SetControlMode(0, GameWork.OptionsData.ControlModeType.TRIGGERS_REVERSED);
-            options.SetControlRumble(0, true);
+            TestEnvironment.PadFlies(PlayerIndex.One, GameWork.OptionsData.ControlModeType.TRIGGERS_REVERSED);
 
             string[] screens = Screens(Play("Down", "Enter", "Pad1.A", "Pad3.A", "Pad1.X", "Pad1.Y", "Pad1.Y", "Pad1.LeftTrigger=1 20", "Pad1.X", "Pad1.X"));
 

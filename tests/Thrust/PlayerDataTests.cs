@@ -40,7 +40,7 @@ namespace Tests.Thrust
                 Assert.Equal(0.25f, reloaded.SoundVolume);
 
                 PersistentPlayerData other = null;
-                PersistentPlayerData.Load(PlayerIndex.Three, ref other);
+                PersistentPlayerData.Load(PlayerIndex.Two, ref other);
                 Assert.False(other.IsHintDisabled("Textures\\hint_controls"));
             }
             finally

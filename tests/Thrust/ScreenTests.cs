@@ -13,6 +13,7 @@ namespace Tests.Thrust
         [Fact]
         public void TurnsModeMenuChangesRoundsPlayersAndControlsThenStartsTheRound()
         {
+            GameWork.Instance.TurnsMode.SetNumTurns(1);
             string[] screens = Screens(Play("Down", "Down", "Enter",
                 "Right", "Right", "Right", "Right", "Left",
                 "Down", "Left", "Right", "Right",

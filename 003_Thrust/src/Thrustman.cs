@@ -62,7 +62,6 @@ namespace Thrust
         }
 
         public Vector3 Velocity { get { return m_velocity; } }
-        public Vector3 Position { get { return m_position; } }
 
         public void SetPosition(Vector3 position)
         {

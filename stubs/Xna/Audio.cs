@@ -33,16 +33,12 @@ namespace Microsoft.Xna.Framework.Audio
         /// <summary>The volume last set (XNA has no getter; the stand-in keeps it).</summary>
         public float Volume { get; private set; }
         public void SetVolume(float volume) { Volume = volume; }
-        public void Stop(AudioStopOptions options) { }
-        public void Pause() { }
-        public void Resume() { }
     }
 
     public class WaveBank : IDisposable
     {
         public WaveBank(AudioEngine engine, string file) { }
         public WaveBank(AudioEngine engine, string file, int offset, short packetSize) { }
-        public bool IsPrepared { get { return true; } }
         public void Dispose() { }
     }
 
@@ -66,18 +62,15 @@ namespace Microsoft.Xna.Framework.Audio
         public void Dispose() { }
     }
 
-    public class Cue : IDisposable
+    public class Cue
     {
         private SoundBank m_bank;
 
-        internal Cue(SoundBank bank, string name) { m_bank = bank; Name = name; IsPrepared = true; }
+        internal Cue(SoundBank bank, string name) { m_bank = bank; Name = name; }
 
         public string Name { get; private set; }
-        public bool IsPrepared { get; private set; }
         public bool IsPlaying { get; private set; }
-        public bool IsPaused { get; private set; }
         public bool IsStopped { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         public void Play()
         {
@@ -87,10 +80,6 @@ namespace Microsoft.Xna.Framework.Audio
             IsPlaying = true;
         }
 
-        public void Stop(AudioStopOptions options) { IsPlaying = IsPaused = false; IsStopped = true; }
-        public void Pause() { if (IsPlaying) IsPaused = true; }
-        public void Resume() { IsPaused = false; }
-        public void SetVariable(string name, float value) { }
-        public void Dispose() { IsDisposed = true; }
+        public void Stop(AudioStopOptions options) { IsPlaying = false; IsStopped = true; }
     }
 }

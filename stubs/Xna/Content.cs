@@ -15,7 +15,7 @@ namespace Microsoft.Xna.Framework.Content
         public ContentLoadException(string message) : base(message) { }
     }
 
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         private Dictionary<string, object> m_loaded = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
@@ -58,15 +58,6 @@ namespace Microsoft.Xna.Framework.Content
             return (T)asset;
         }
 
-        public virtual void Unload()
-        {
-            m_loaded.Clear();
-        }
-
-        public void Dispose()
-        {
-            Unload();
-        }
 
         private string Find(string assetName)
         {

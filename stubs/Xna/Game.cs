@@ -32,7 +32,6 @@ namespace Microsoft.Xna.Framework
         public TimeSpan TotalGameTime { get; internal set; }
         public TimeSpan ElapsedRealTime { get; internal set; }
         public TimeSpan TotalRealTime { get; internal set; }
-        public bool IsRunningSlowly { get { return false; } }
     }
 
     public class GraphicsDeviceManager
@@ -41,12 +40,6 @@ namespace Microsoft.Xna.Framework
         {
             game.Services.AddService(typeof(GraphicsDeviceManager), this);
         }
-
-        public int PreferredBackBufferWidth { get; set; }
-        public int PreferredBackBufferHeight { get; set; }
-        public bool PreferMultiSampling { get; set; }
-        public bool IsFullScreen { get; set; }
-        public void ApplyChanges() { }
     }
 
     public class GameServiceContainer : IServiceProvider
@@ -82,9 +75,6 @@ namespace Microsoft.Xna.Framework
         public GameServiceContainer Services { get; private set; }
         public ContentManager Content { get; set; }
         public GraphicsDevice GraphicsDevice { get; private set; }
-        public bool IsActive { get { return true; } }
-        public bool IsFixedTimeStep { get; set; }
-        public TimeSpan TargetElapsedTime { get { return Step; } set { } }
 
         /// <summary>Where Run reads what is pressed and where it prints the screen (standard input and output).</summary>
         public static TextReader Input { get; set; }
@@ -114,8 +104,6 @@ namespace Microsoft.Xna.Framework
         {
             m_exiting = true;
         }
-
-        public bool IsExiting { get { return m_exiting; } }
 
         private bool RunLine(string line)
         {

@@ -177,7 +177,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         private static SignedInGamerCollection s_signedIn = new SignedInGamerCollection();
 
         public string Gamertag { get; protected set; }
-        public object Tag { get; set; }
         public static SignedInGamerCollection SignedInGamers { get { return s_signedIn; } }
         public override string ToString() { return Gamertag; }
     }
@@ -206,7 +205,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public PlayerIndex PlayerIndex { get; private set; }
         public bool IsSignedInToLive { get; private set; }
-        public bool IsGuest { get { return false; } }
         public GamerPrivileges Privileges { get; private set; }
 
         public static event EventHandler<SignedInEventArgs> SignedIn;

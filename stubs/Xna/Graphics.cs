@@ -25,8 +25,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public struct Viewport
     {
         public int X, Y, Width, Height;
-        public float AspectRatio { get { return (float)Width / Height; } }
-        public Rectangle TitleSafeArea { get { return new Rectangle(X + Width / 10, Y + Height / 10, Width * 8 / 10, Height * 8 / 10); } }
     }
 
     public class RenderState
@@ -82,11 +80,6 @@ namespace Microsoft.Xna.Framework.Graphics
             Record(type == PrimitiveType.PointList ? "particles " + primitiveCount : type + " " + primitiveCount);
         }
 
-        public void DrawUserPrimitives<T>(PrimitiveType type, T[] vertices, int offset, int primitiveCount)
-        {
-            Record(type + " " + primitiveCount);
-        }
-
         internal void Record(string what)
         {
             lock (DrawnThisFrame)
@@ -139,7 +132,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         private float Advance;
         public int LineSpacing { get; set; }
-        public float Spacing { get; set; }
 
         public Vector2 MeasureString(string text)
         {
@@ -147,10 +139,9 @@ namespace Microsoft.Xna.Framework.Graphics
             int longest = 0;
             foreach (string line in lines)
                 longest = Math.Max(longest, line.TrimEnd('\r').Length);
-            return new Vector2(longest * (Advance + Spacing), lines.Length * LineSpacing);
+            return new Vector2(longest * Advance, lines.Length * LineSpacing);
         }
 
-        public Vector2 MeasureString(System.Text.StringBuilder text) { return MeasureString(text.ToString()); }
     }
 
     public class SpriteBatch : GraphicsResource
@@ -294,7 +285,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public Effect Clone(GraphicsDevice device) { return new Effect { Name = Name }; }
         public void Begin() { }
         public void End() { }
-        public void CommitChanges() { }
     }
 }
 
@@ -305,11 +295,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public Matrix World { get; set; }
         public Matrix View { get; set; }
         public Matrix Projection { get; set; }
-        public Vector3 DiffuseColor { get; set; }
-        public Vector3 EmissiveColor { get; set; }
-        public float Alpha { get; set; }
-        public bool LightingEnabled { get; set; }
-        public void EnableDefaultLighting() { LightingEnabled = true; }
+        public void EnableDefaultLighting() { }
     }
 
     public class ModelMesh

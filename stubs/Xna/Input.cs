@@ -80,13 +80,11 @@ namespace Microsoft.Xna.Framework.Input
         internal KeyboardState(Keys[] down) { m_down = down; }
         public bool IsKeyDown(Keys key) { return m_down != null && Array.IndexOf(m_down, key) >= 0; }
         public bool IsKeyUp(Keys key) { return !IsKeyDown(key); }
-        public Keys[] GetPressedKeys() { return m_down ?? new Keys[0]; }
     }
 
     public static class Keyboard
     {
         public static KeyboardState GetState() { return new KeyboardState(new List<Keys>(InputState.Keys).ToArray()); }
-        public static KeyboardState GetState(PlayerIndex player) { return GetState(); }
     }
 
     public struct GamePadButtons
@@ -99,12 +97,6 @@ namespace Microsoft.Xna.Framework.Input
         public ButtonState X { get { return S(Buttons.X); } }
         public ButtonState Y { get { return S(Buttons.Y); } }
         public ButtonState Start { get { return S(Buttons.Start); } }
-        public ButtonState Back { get { return S(Buttons.Back); } }
-        public ButtonState LeftShoulder { get { return S(Buttons.LeftShoulder); } }
-        public ButtonState RightShoulder { get { return S(Buttons.RightShoulder); } }
-        public ButtonState LeftStick { get { return S(Buttons.LeftStick); } }
-        public ButtonState RightStick { get { return S(Buttons.RightStick); } }
-        public ButtonState BigButton { get { return S(Buttons.BigButton); } }
     }
 
     public struct GamePadDPad
@@ -150,8 +142,6 @@ namespace Microsoft.Xna.Framework.Input
         public GamePadDPad DPad { get { return new GamePadDPad(m_buttons); } }
         public GamePadTriggers Triggers { get; private set; }
         public GamePadThumbSticks ThumbSticks { get; private set; }
-        public bool IsButtonDown(Buttons b) { return (m_buttons & b) == b; }
-        public bool IsButtonUp(Buttons b) { return !IsButtonDown(b); }
     }
 
     public static class GamePad

@@ -12,35 +12,17 @@ namespace Microsoft.Xna.Framework
         public const float PiOver2 = (float)(Math.PI / 2);
         public const float PiOver4 = (float)(Math.PI / 4);
 
-        public static float ToRadians(float degrees) { return degrees * Pi / 180f; }
-        public static float ToDegrees(float radians) { return radians * 180f / Pi; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
         public static float Lerp(float a, float b, float amount) { return a + (b - a) * amount; }
-        public static float Min(float a, float b) { return Math.Min(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
-        public static float WrapAngle(float angle)
-        {
-            angle = (float)Math.IEEERemainder(angle, TwoPi);
-            return angle <= -Pi ? angle + TwoPi : (angle > Pi ? angle - TwoPi : angle);
-        }
     }
 
     public struct Vector2 : IEquatable<Vector2>
     {
         public float X, Y;
         public Vector2(float x, float y) { X = x; Y = y; }
-        public Vector2(float value) { X = Y = value; }
         public static Vector2 Zero { get { return new Vector2(); } }
-        public static Vector2 One { get { return new Vector2(1, 1); } }
-        public static Vector2 UnitX { get { return new Vector2(1, 0); } }
-        public static Vector2 UnitY { get { return new Vector2(0, 1); } }
         public float Length() { return (float)Math.Sqrt(X * X + Y * Y); }
-        public float LengthSquared() { return X * X + Y * Y; }
-        public void Normalize() { float l = Length(); if (l > 0) { X /= l; Y /= l; } }
-        public static Vector2 Normalize(Vector2 v) { v.Normalize(); return v; }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).Length(); }
-        public static float Dot(Vector2 a, Vector2 b) { return a.X * b.X + a.Y * b.Y; }
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
         public static Vector2 operator -(Vector2 a) { return new Vector2(-a.X, -a.Y); }
@@ -60,28 +42,13 @@ namespace Microsoft.Xna.Framework
     {
         public float X, Y, Z;
         public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
-        public Vector3(Vector2 xy, float z) { X = xy.X; Y = xy.Y; Z = z; }
-        public Vector3(float value) { X = Y = Z = value; }
         public static Vector3 Zero { get { return new Vector3(); } }
-        public static Vector3 One { get { return new Vector3(1, 1, 1); } }
         public static Vector3 Up { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 UnitX { get { return new Vector3(1, 0, 0); } }
-        public static Vector3 UnitY { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 UnitZ { get { return new Vector3(0, 0, 1); } }
         public float Length() { return (float)Math.Sqrt(X * X + Y * Y + Z * Z); }
-        public float LengthSquared() { return X * X + Y * Y + Z * Z; }
         public void Normalize() { float l = Length(); if (l > 0) { X /= l; Y /= l; Z /= l; } }
         public static Vector3 Normalize(Vector3 v) { v.Normalize(); return v; }
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).Length(); }
         public static float Dot(Vector3 a, Vector3 b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
         public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X); }
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-        public static Vector3 Transform(Vector3 v, Matrix m)
-        {
-            return new Vector3(v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31 + m.M41,
-                               v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32 + m.M42,
-                               v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43);
-        }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.X, -a.Y, -a.Z); }
@@ -100,7 +67,6 @@ namespace Microsoft.Xna.Framework
     {
         public float X, Y, Z, W;
         public Vector4(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
-        public static Vector4 Zero { get { return new Vector4(); } }
     }
 
     public struct Matrix
@@ -111,19 +77,12 @@ namespace Microsoft.Xna.Framework
         public Vector3 Translation { get { return new Vector3(M41, M42, M43); } set { M41 = value.X; M42 = value.Y; M43 = value.Z; } }
 
         public static Matrix CreateTranslation(Vector3 v) { Matrix m = Identity; m.Translation = v; return m; }
-        public static Matrix CreateTranslation(float x, float y, float z) { return CreateTranslation(new Vector3(x, y, z)); }
-        public static Matrix CreateScale(float s) { return CreateScale(s, s, s); }
         public static Matrix CreateScale(Vector3 s) { return CreateScale(s.X, s.Y, s.Z); }
         public static Matrix CreateScale(float x, float y, float z) { Matrix m = Identity; m.M11 = x; m.M22 = y; m.M33 = z; return m; }
         public static Matrix CreateRotationX(float a)
         {
             Matrix m = Identity; float c = (float)Math.Cos(a), s = (float)Math.Sin(a);
             m.M22 = c; m.M23 = s; m.M32 = -s; m.M33 = c; return m;
-        }
-        public static Matrix CreateRotationY(float a)
-        {
-            Matrix m = Identity; float c = (float)Math.Cos(a), s = (float)Math.Sin(a);
-            m.M11 = c; m.M13 = -s; m.M31 = s; m.M33 = c; return m;
         }
         public static Matrix CreateRotationZ(float a)
         {
@@ -143,12 +102,6 @@ namespace Microsoft.Xna.Framework
             float ys = 1f / (float)Math.Tan(fov * 0.5f);
             Matrix m = new Matrix();
             m.M11 = ys / aspect; m.M22 = ys; m.M33 = far / (near - far); m.M34 = -1; m.M43 = near * far / (near - far);
-            return m;
-        }
-        public static Matrix CreateOrthographic(float width, float height, float near, float far)
-        {
-            Matrix m = Identity;
-            m.M11 = 2f / width; m.M22 = 2f / height; m.M33 = 1f / (near - far); m.M43 = near / (near - far);
             return m;
         }
 
@@ -180,11 +133,6 @@ namespace Microsoft.Xna.Framework
     {
         public int X, Y, Width, Height;
         public Rectangle(int x, int y, int width, int height) { X = x; Y = y; Width = width; Height = height; }
-        public int Left { get { return X; } }
-        public int Right { get { return X + Width; } }
-        public int Top { get { return Y; } }
-        public int Bottom { get { return Y + Height; } }
-        public bool Contains(int x, int y) { return x >= X && x < Right && y >= Y && y < Bottom; }
         public bool Equals(Rectangle o) { return X == o.X && Y == o.Y && Width == o.Width && Height == o.Height; }
         public override bool Equals(object obj) { return obj is Rectangle && Equals((Rectangle)obj); }
         public override int GetHashCode() { return X ^ (Y << 8) ^ (Width << 16) ^ (Height << 24); }
@@ -201,20 +149,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Color(byte r, byte g, byte b, byte a) { R = r; G = g; B = b; A = a; }
         public Color(byte r, byte g, byte b) : this(r, g, b, 255) { }
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
-        public Color(float r, float g, float b, float a) : this(ToByte(r), ToByte(g), ToByte(b), ToByte(a)) { }
-        public Color(Vector3 v) : this(v.X, v.Y, v.Z) { }
-        public Color(Vector4 v) : this(v.X, v.Y, v.Z, v.W) { }
-        public Color(Color rgb, byte a) : this(rgb.R, rgb.G, rgb.B, a) { }
-
-        private static byte ToByte(float f) { return (byte)Math.Round(MathHelper.Clamp(f, 0, 1) * 255); }
-
-        public Vector3 ToVector3() { return new Vector3(R / 255f, G / 255f, B / 255f); }
         public Vector4 ToVector4() { return new Vector4(R / 255f, G / 255f, B / 255f, A / 255f); }
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            return new Color((byte)MathHelper.Lerp(a.R, b.R, t), (byte)MathHelper.Lerp(a.G, b.G, t), (byte)MathHelper.Lerp(a.B, b.B, t), (byte)MathHelper.Lerp(a.A, b.A, t));
-        }
 
         public static Color White { get { return new Color(255, 255, 255); } }
         public static Color Black { get { return new Color(0, 0, 0); } }
@@ -224,8 +159,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public static Color Yellow { get { return new Color(255, 255, 0); } }
         public static Color Orange { get { return new Color(255, 165, 0); } }
         public static Color LightGray { get { return new Color(211, 211, 211); } }
-        public static Color Gray { get { return new Color(128, 128, 128); } }
-        public static Color TransparentBlack { get { return new Color(0, 0, 0, 0); } }
 
         public static bool operator ==(Color a, Color b) { return a.Equals(b); }
         public static bool operator !=(Color a, Color b) { return !a.Equals(b); }

@@ -72,7 +72,6 @@ namespace Microsoft.Xna.Framework.Net
     internal class SessionMember
     {
         internal string Gamertag;
-        internal byte Id;
         internal NetworkSession View;
         internal Queue<KeyValuePair<byte[], SessionMember>> Inbox = new Queue<KeyValuePair<byte[], SessionMember>>();
     }
@@ -88,7 +87,6 @@ namespace Microsoft.Xna.Framework.Net
         internal int MaxGamers;
         internal SessionMember Host;
         internal List<SessionMember> Members = new List<SessionMember>();
-        internal byte NextId;
     }
 
     public class NetworkGamer : Gamer
@@ -103,7 +101,6 @@ namespace Microsoft.Xna.Framework.Net
             Gamertag = member.Gamertag;
         }
 
-        public byte Id { get { return Member.Id; } }
         public bool IsLocal { get { return Member == Session.Self; } }
         public bool IsHost { get { return Member == Session.Core.Host; } }
     }
@@ -154,8 +151,6 @@ namespace Microsoft.Xna.Framework.Net
 
         public string HostGamertag { get; internal set; }
         public int CurrentGamerCount { get; internal set; }
-        public int OpenPublicGamerSlots { get; internal set; }
-        public NetworkSessionProperties SessionProperties { get { return Core.Properties; } }
     }
 
     public class AvailableNetworkSessionCollection : ReadOnlyCollection<AvailableNetworkSession>, IDisposable
@@ -192,7 +187,7 @@ namespace Microsoft.Xna.Framework.Net
         private NetworkSession(SessionCore core, SignedInGamer gamer)
         {
             Core = core;
-            Self = new SessionMember { Gamertag = gamer.Gamertag, Id = core.NextId++, View = this };
+            Self = new SessionMember { Gamertag = gamer.Gamertag, View = this };
             m_local = new LocalNetworkGamer(this, Self, gamer);
             m_gamers[Self] = m_local;
             foreach (SessionMember member in core.Members)
@@ -209,7 +204,6 @@ namespace Microsoft.Xna.Framework.Net
         public bool AllowHostMigration { get; set; }
         public bool AllowJoinInProgress { get; set; }
         public bool IsDisposed { get; private set; }
-        public NetworkSessionType SessionType { get { return Core.Type; } }
         public bool IsHost { get { return Core.Host == Self; } }
 
         public NetworkGamer Host { get { lock (SessionCore.Lock) { return Core.Host == null ? null : GamerFor(Core.Host); } } }
@@ -314,8 +308,7 @@ namespace Microsoft.Xna.Framework.Net
                             Core = core,
                             Finders = finders,
                             HostGamertag = core.Host.Gamertag,
-                            CurrentGamerCount = core.Members.Count,
-                            OpenPublicGamerSlots = core.MaxGamers - core.Members.Count
+                            CurrentGamerCount = core.Members.Count
                         });
                     }
                 }

@@ -29,13 +29,9 @@ namespace Microsoft.Xna.Framework.Storage
     {
         internal StorageContainer(StorageDevice device, string titleName, string path)
         {
-            StorageDevice = device;
-            TitleName = titleName;
             Path = path;
         }
 
-        public StorageDevice StorageDevice { get; private set; }
-        public string TitleName { get; private set; }
         public string Path { get; private set; }
         public bool IsDisposed { get; private set; }
         public static string TitleLocation { get { return AppContext.BaseDirectory; } }

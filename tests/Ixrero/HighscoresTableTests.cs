@@ -50,5 +50,33 @@ namespace Tests.Ixrero
             Assert.Equal(new[] { "remote:15", "first:12", "first:10", "second:10" }, Names(table.GetCombinedHighscores("t")));
             Assert.Equal(4, table.GetCombinedHighscoresCount("t"));
         }
+
+        [Fact]
+        public void ATableSharedByAnotherConsoleArrivesInTheGlobalScores()
+        {
+            Assert.NotNull(TestEnvironment.Game);
+            int[] levels = { "Level01".GetHashCode(), "Level02".GetHashCode() };
+            var sender = new HighscoresTable<string, global::Thrust.Source.ThrustsHighscore>(10, 10);
+            var receiver = new HighscoresTable<string, global::Thrust.Source.ThrustsHighscore>(10, 10);
+            foreach (var table in new[] { sender, receiver })
+            {
+                table.RegisterContainerStart("SharedTest");
+                table.RegisterList(ref levels, 2);
+                Assert.True(table.Load("Level02", false));
+            }
+            sender.AddHighscore("Level02", "Far", new global::Thrust.Source.ThrustsHighscore(7));
+            bool recieved = false;
+            receiver.HighscoresChanged += (s, e) => recieved = e.RecievedNewScores;
+
+            var packet = new System.IO.MemoryStream();
+            sender.Transmit(new System.IO.BinaryWriter(packet));
+            packet.Position = 0;
+            receiver.Recieve(new System.IO.BinaryReader(packet));
+
+            Assert.True(recieved);
+            Assert.Equal("Far", receiver.GetGlobalHighscores("Level02").Single().Name);
+            Assert.False(receiver.GetGlobalHighscores("Level02").Single().IsLocal);
+            Assert.Empty(receiver.GetLocalHighscores("Level02"));
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace Microsoft.Xna.Framework.Audio
     [Flags]
     public enum AudioStopOptions { AsAuthored, Immediate }
 
-    public class AudioEngine : IDisposable
+    public class AudioEngine
     {
         private Dictionary<string, AudioCategory> m_categories = new Dictionary<string, AudioCategory>(StringComparer.OrdinalIgnoreCase);
 
@@ -18,31 +18,28 @@ namespace Microsoft.Xna.Framework.Audio
         {
             AudioCategory c;
             if (!m_categories.TryGetValue(name, out c))
-                m_categories[name] = c = new AudioCategory(name);
+                m_categories[name] = c = new AudioCategory();
             return c;
         }
 
         public void Update() { }
-        public void Dispose() { }
     }
 
     public class AudioCategory
     {
-        internal AudioCategory(string name) { Name = name; Volume = 1.0f; }
-        public string Name { get; private set; }
+        internal AudioCategory() { Volume = 1.0f; }
         /// <summary>The volume last set (XNA has no getter; the stand-in keeps it).</summary>
         public float Volume { get; private set; }
         public void SetVolume(float volume) { Volume = volume; }
     }
 
-    public class WaveBank : IDisposable
+    public class WaveBank
     {
         public WaveBank(AudioEngine engine, string file) { }
         public WaveBank(AudioEngine engine, string file, int offset, short packetSize) { }
-        public void Dispose() { }
     }
 
-    public class SoundBank : IDisposable
+    public class SoundBank
     {
         public SoundBank(AudioEngine engine, string file) { PlayedCues = new List<string>(); }
 
@@ -58,8 +55,6 @@ namespace Microsoft.Xna.Framework.Audio
                 PlayedCues.Add(name);
             }
         }
-
-        public void Dispose() { }
     }
 
     public class Cue

@@ -89,19 +89,7 @@ namespace Microsoft.Xna.Framework.GamerServices
                 throw new GuideAlreadyVisibleException("The Guide is already visible.");
             Print("[guide] message box \"" + title + "\": " + text + " [" + string.Join("|", buttons) + "]");
             s_messageBox = new GuideAsyncResult(callback, state);
-            s_messageBox.Result = (int?)focusButton;
             return s_messageBox;
-        }
-
-        public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons, int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
-        {
-            return BeginShowMessageBox(PlayerIndex.One, title, text, buttons, focusButton, icon, callback, state);
-        }
-
-        public static int? EndShowMessageBox(IAsyncResult result)
-        {
-            result.AsyncWaitHandle.WaitOne();
-            return (int?)((GuideAsyncResult)result).Result;
         }
 
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state)
@@ -149,7 +137,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             if (box != null)
             {
                 s_messageBox = null;
-                box.Complete(box.Result);
+                box.Complete(null);
             }
         }
 
@@ -247,7 +235,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public SignedInGamer this[PlayerIndex player] { get { lock (m_gamers) { return m_gamers[(int)player]; } } }
-        public int Count { get { return Snapshot().Count; } }
 
         private List<SignedInGamer> Snapshot()
         {

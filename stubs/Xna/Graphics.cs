@@ -24,7 +24,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public struct Viewport
     {
-        public int X, Y, Width, Height;
+        public int Width, Height;
     }
 
     public class RenderState
@@ -44,8 +44,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexStream
     {
-        public VertexBuffer VertexBuffer { get; private set; }
-        public void SetSource(VertexBuffer buffer, int offsetInBytes, int stride) { VertexBuffer = buffer; }
+        public void SetSource(VertexBuffer buffer, int offsetInBytes, int stride) { }
     }
 
     public class VertexStreamCollection
@@ -97,8 +96,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public abstract class GraphicsResource : IDisposable
     {
         public string Name { get; set; }
-        public bool IsDisposed { get; private set; }
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 
     public abstract class Texture : GraphicsResource
@@ -150,12 +148,9 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public SpriteBatch(GraphicsDevice device) { m_device = device; }
 
-        public GraphicsDevice GraphicsDevice { get { return m_device; } }
-
         public void Begin() { }
         public void Begin(SpriteBlendMode blendMode) { }
         public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode) { }
-        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode, Matrix transform) { }
         public void End() { }
 
         private void DrawTexture(Texture2D texture, float x, float y)
@@ -199,29 +194,25 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexDeclaration : GraphicsResource
     {
-        public VertexDeclaration(GraphicsDevice device, VertexElement[] elements) { Elements = elements; }
-        public VertexElement[] Elements { get; private set; }
+        public VertexDeclaration(GraphicsDevice device, VertexElement[] elements) { }
     }
 
     public class VertexBuffer : GraphicsResource
     {
-        public VertexBuffer(GraphicsDevice device, int sizeInBytes, BufferUsage usage) { SizeInBytes = sizeInBytes; }
-        public int SizeInBytes { get; private set; }
+        public VertexBuffer(GraphicsDevice device, int sizeInBytes, BufferUsage usage) { }
         public void SetData<T>(T[] data) where T : struct { }
         public void SetData<T>(int offsetInBytes, T[] data, int startIndex, int elementCount, int vertexStride) where T : struct { }
     }
 
     public class EffectParameter
     {
-        public object Value { get; private set; }
-        public void SetValue(bool value) { Value = value; }
-        public void SetValue(int value) { Value = value; }
-        public void SetValue(float value) { Value = value; }
-        public void SetValue(Vector2 value) { Value = value; }
-        public void SetValue(Vector3 value) { Value = value; }
-        public void SetValue(Vector4 value) { Value = value; }
-        public void SetValue(Matrix value) { Value = value; }
-        public void SetValue(Texture value) { Value = value; }
+        public void SetValue(int value) { }
+        public void SetValue(float value) { }
+        public void SetValue(Vector2 value) { }
+        public void SetValue(Vector3 value) { }
+        public void SetValue(Vector4 value) { }
+        public void SetValue(Matrix value) { }
+        public void SetValue(Texture value) { }
     }
 
     public class EffectParameterCollection
@@ -248,8 +239,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class EffectTechnique
     {
-        public EffectTechnique(string name) { Name = name; Passes = new List<EffectPass> { new EffectPass() }; }
-        public string Name { get; private set; }
+        public EffectTechnique() { Passes = new List<EffectPass> { new EffectPass() }; }
         public List<EffectPass> Passes { get; private set; }
     }
 
@@ -263,7 +253,7 @@ namespace Microsoft.Xna.Framework.Graphics
             {
                 EffectTechnique t;
                 if (!m_techniques.TryGetValue(name, out t))
-                    m_techniques[name] = t = new EffectTechnique(name);
+                    m_techniques[name] = t = new EffectTechnique();
                 return t;
             }
         }

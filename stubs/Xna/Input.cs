@@ -28,11 +28,11 @@ namespace Microsoft.Xna.Framework.Input
     {
         internal static HashSet<Keys> Keys = new HashSet<Keys>();
         internal static Buttons[] PadButtons = new Buttons[4];
-        internal static float[,] PadAxes = new float[4, 6];
+        internal static float[,] PadAxes = new float[4, 4];
         // the strongest rumble of each pad since the screen was last printed
         internal static float[,] Vibration = new float[4, 2];
 
-        private static readonly string[] AxisNames = { "LeftTrigger", "RightTrigger", "LeftStickX", "LeftStickY", "RightStickX", "RightStickY" };
+        private static readonly string[] AxisNames = { "LeftTrigger", "RightTrigger", "LeftStickX", "LeftStickY" };
 
         internal static void Release()
         {
@@ -119,9 +119,8 @@ namespace Microsoft.Xna.Framework.Input
 
     public struct GamePadThumbSticks
     {
-        public GamePadThumbSticks(Vector2 left, Vector2 right) : this() { Left = left; Right = right; }
+        public GamePadThumbSticks(Vector2 left) : this() { Left = left; }
         public Vector2 Left { get; private set; }
-        public Vector2 Right { get; private set; }
     }
 
     public struct GamePadState
@@ -133,8 +132,7 @@ namespace Microsoft.Xna.Framework.Input
             m_buttons = InputState.PadButtons[pad];
             IsConnected = true;
             Triggers = new GamePadTriggers(InputState.PadAxes[pad, 0], InputState.PadAxes[pad, 1]);
-            ThumbSticks = new GamePadThumbSticks(new Vector2(InputState.PadAxes[pad, 2], InputState.PadAxes[pad, 3]),
-                                                 new Vector2(InputState.PadAxes[pad, 4], InputState.PadAxes[pad, 5]));
+            ThumbSticks = new GamePadThumbSticks(new Vector2(InputState.PadAxes[pad, 2], InputState.PadAxes[pad, 3]));
         }
 
         public bool IsConnected { get; private set; }

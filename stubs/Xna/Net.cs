@@ -21,7 +21,6 @@ namespace Microsoft.Xna.Framework.Net
     {
         private int?[] m_values = new int?[8];
         public int? this[int index] { get { return m_values[index]; } set { m_values[index] = value; } }
-        public int Count { get { return m_values.Length; } }
 
         internal bool Matches(NetworkSessionProperties search)
         {
@@ -38,7 +37,6 @@ namespace Microsoft.Xna.Framework.Net
     {
         public PacketWriter() : base(new MemoryStream()) { }
         public int Position { get { return (int)BaseStream.Position; } set { BaseStream.Position = value; } }
-        public int Length { get { return (int)BaseStream.Length; } }
         internal byte[] ToArray() { Flush(); return ((MemoryStream)BaseStream).ToArray(); }
         internal void Reset() { BaseStream.SetLength(0); }
     }
@@ -107,12 +105,10 @@ namespace Microsoft.Xna.Framework.Net
 
     public class LocalNetworkGamer : NetworkGamer
     {
-        internal LocalNetworkGamer(NetworkSession session, SessionMember member, SignedInGamer gamer) : base(session, member)
+        internal LocalNetworkGamer(NetworkSession session, SessionMember member) : base(session, member)
         {
-            SignedInGamer = gamer;
         }
 
-        public SignedInGamer SignedInGamer { get; private set; }
         public bool IsReady { get; set; }
         public void EnableSendVoice(NetworkGamer remoteGamer, bool enable) { }
 
@@ -188,7 +184,7 @@ namespace Microsoft.Xna.Framework.Net
         {
             Core = core;
             Self = new SessionMember { Gamertag = gamer.Gamertag, View = this };
-            m_local = new LocalNetworkGamer(this, Self, gamer);
+            m_local = new LocalNetworkGamer(this, Self);
             m_gamers[Self] = m_local;
             foreach (SessionMember member in core.Members)
             {

@@ -33,8 +33,7 @@ namespace Microsoft.Xna.Framework.Storage
         }
 
         public string Path { get; private set; }
-        public bool IsDisposed { get; private set; }
         public static string TitleLocation { get { return AppContext.BaseDirectory; } }
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 }

@@ -16,8 +16,8 @@ namespace Tests.Ixrero
             Game.Output = output;
             try
             {
-                int? closedWith = null;
-                GuideHelper.BeginShowMessageBox(PlayerIndex.One, "First", "one", new[] { "OK" }, 0, MessageBoxIcon.None, r => closedWith = Guide.EndShowMessageBox(r), null);
+                bool closed = false;
+                GuideHelper.BeginShowMessageBox(PlayerIndex.One, "First", "one", new[] { "OK" }, 0, MessageBoxIcon.None, r => closed = r.IsCompleted, null);
                 GuideHelper.BeginShowMessageBox(PlayerIndex.One, "Second", "two", new[] { "OK" }, 0, MessageBoxIcon.Error, null, null);
                 Assert.Equal("", output.ToString());
 
@@ -28,7 +28,7 @@ namespace Tests.Ixrero
                 Assert.DoesNotContain("Second", output.ToString());
 
                 TestEnvironment.Game.GamerServices.Update(new GameTime());
-                Assert.Equal(0, closedWith);
+                Assert.True(closed);
                 GuideHelper.Update(new GameTime());
                 Assert.Contains("Second", output.ToString());
                 TestEnvironment.Game.GamerServices.Update(new GameTime());

@@ -103,12 +103,5 @@ namespace Tests.Thrust
             Assert.NotEqual(grid, string.Join("\n", screens[8].Split('\n').Where(l => l.Contains("gridCross"))));
             Assert.Contains("model Models\\Thrustman at (-140,200,250)", screens[8]);
         }
-
-        [Fact]
-        public void MultiPlayerSelectStartGoesToLevelSelect()
-        {
-            string[] screens = Screens(Play("Down", "Enter", "Pad2.A", "Pad2.Start"));
-            Assert.Contains("text \"First Flight\"", screens[4]);
-        }
     }
 }

@@ -74,6 +74,10 @@ namespace Tests.Ixrero
             var c = new FileContainer(name);
             Write(c.OpenFile("scores/one.bin", FileMode.Create), "hello");
             Write(c.OpenFile("two.bin", FileMode.Create), new string('z', 1000));
+            // a large entry that compresses poorly is read whole, not only its first block
+            var random = new byte[300000];
+            new System.Random(7).NextBytes(random);
+            c.OpenFile("random.bin", FileMode.Create).Write(random, 0, random.Length);
 
             Assert.Equal(IOResult.Succeeded, Wait(c.Save(compressed, true, false)));
             Assert.False(c.IsDirty);
@@ -82,6 +86,9 @@ namespace Tests.Ixrero
             Assert.Equal(IOResult.Succeeded, Wait(loaded.Load(true, false)));
             Assert.Equal("hello", Read(loaded.OpenFile("scores\\one.bin", FileMode.Open)));
             Assert.Equal(new string('z', 1000), Read(loaded.OpenFile("two.bin", FileMode.Open)));
+            var back = new MemoryStream();
+            loaded.OpenFile("random.bin", FileMode.Open).CopyTo(back);
+            Assert.Equal(random, back.ToArray());
             Assert.False(loaded.IsBusy);
         }
 

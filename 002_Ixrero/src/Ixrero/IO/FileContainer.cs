@@ -187,7 +187,7 @@ namespace Ixrero.IO
                         data = new byte[length];
                     }
 
-                    file.Read( data, 0, length );
+                    file.BaseStream.ReadExactly( data, 0, length );
                     temp.Add( filename, new MyStream( new MemoryStream( data, 0, length, false ), m_container ) );
                 }
 

@@ -148,12 +148,12 @@ namespace Thrust
                         col.A = (byte)(col.A * (1.0f - (m_offset.X / m_gridWidth)));
                     }
 
-                    if (j == -(m_sizeX >> 1))
+                    if (j == -(m_sizeY >> 1))
                     {
                         col.A = (byte)(col.A * (m_offset.Y / m_gridWidth));
                     }
 
-                    if (j == (m_sizeX >> 1))
+                    if (j == (m_sizeY >> 1))
                     {
                         col.A = (byte)(col.A * (1.0f - (m_offset.Y / m_gridWidth)));
                     }

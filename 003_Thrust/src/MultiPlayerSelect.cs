@@ -390,7 +390,7 @@ namespace Thrust
                         ret = Game1.MenuState.MenuState_LevelSelect;
                     }
 
-                    for (int j = 0; j < m_maxPlayers; ++j)
+                    for (int j = 0; j < 4; ++j)
                     {
                         player[j].Destroy();
                     }
@@ -408,6 +408,8 @@ namespace Thrust
                         GamePad.SetVibration((PlayerIndex)j, 0, 0);
                         player[j].Destroy();
                     }
+
+                    return ret;
                 }
             }
             return ret;

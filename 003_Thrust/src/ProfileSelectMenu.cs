@@ -109,7 +109,7 @@ namespace Thrust
                     }
 
 
-                    returnValue = Game1.MenuState.MenuState_Leaderboard;
+                    returnValue = Game1.Instance.State == Game1.GameState.END_GAME ? Game1.MenuState.MenuState_Leaderboard : Game1.MenuState.MenuState_Pause;
 
                     
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Fenvetia;
 using Microsoft.Xna.Framework;
@@ -62,6 +63,22 @@ namespace Tests.Ixrero
             Assert.Equal(65535, V("65535").ToUshort());
             Assert.Equal(32767, V("376.99112").toSpinSpeed());
             Assert.Equal(0x1aF, V("").hexToInt("1aF"));
+
+            // a console whose culture writes decimals with a comma reads the files' dotted decimals the same
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo old = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                Assert.Equal(1.5f, V("1.5").ToFloat());
+                Assert.Equal(32767, V("376.99112").toSpinSpeed());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = old;
+            }
         }
 
         [Fact]

@@ -78,5 +78,52 @@ namespace Tests.Ixrero
             Assert.False(receiver.GetGlobalHighscores("Level02").Single().IsLocal);
             Assert.Empty(receiver.GetLocalHighscores("Level02"));
         }
+
+        private static HighscoresTable<string, global::Thrust.Source.ThrustsHighscore> Console(string name, int[] levels, int count)
+        {
+            var table = new HighscoresTable<string, global::Thrust.Source.ThrustsHighscore>(10, 10);
+            table.RegisterContainerStart(name);
+            table.RegisterList(ref levels, count);
+            return table;
+        }
+
+        private static System.IO.MemoryStream Packet(HighscoresTable<string, global::Thrust.Source.ThrustsHighscore> sender)
+        {
+            var packet = new System.IO.MemoryStream();
+            sender.Transmit(new System.IO.BinaryWriter(packet));
+            packet.Position = 0;
+            return packet;
+        }
+
+        [Fact]
+        public void SharedTablesForAMapNotPlayedAddUpOnDiskAndEachCycleSendsTheStoredScores()
+        {
+            Assert.NotNull(TestEnvironment.Game);
+            int[] levels = { "Level01".GetHashCode(), "Level02".GetHashCode() };
+            var packets = new List<System.IO.MemoryStream>();
+            foreach (string name in new[] { "Far", "Near" })
+            {
+                // a console with one map shared, none played: every packet is that map's stored table
+                var sender = Console("Sender" + name, levels, 1);
+                Assert.True(sender.Load("Level01", false));
+                sender.AddHighscore("Level01", name, new global::Thrust.Source.ThrustsHighscore(7));
+                sender.Save("Level01", false);
+                sender.Unload();
+                Packet(sender);
+                packets.Add(Packet(sender));
+            }
+
+            var receiver = Console("Receiver", levels, 2);
+            Assert.True(receiver.Load("Level01", false));
+            receiver.AddHighscore("Level01", "Own", new global::Thrust.Source.ThrustsHighscore(5));
+            receiver.Save("Level01", false);
+            Assert.True(receiver.Load("Level02", false));
+            receiver.Recieve(new System.IO.BinaryReader(packets[0]));
+            receiver.Recieve(new System.IO.BinaryReader(packets[1]));
+
+            Assert.True(receiver.Load("Level01", false));
+            Assert.Equal(new[] { "Far", "Near", "Own" }, receiver.GetGlobalHighscores("Level01").Select(s => s.Name).OrderBy(n => n));
+            Assert.Equal("Own", receiver.GetLocalHighscores("Level01").Single().Name);
+        }
     }
 }

@@ -77,6 +77,12 @@ namespace Tests.Ixrero
             Assert.Equal(0, v.X, 4);
             Assert.Equal(2, v.Y, 4);
             Assert.Equal(0, v.Z, 4);
+
+            // raised a third of a half turn out of the plane: the speed splits between the plane and Z
+            v = ParticleSystem.FromPolar(2, 0, (float)Math.PI / 3);
+            Assert.Equal(1, v.X, 4);
+            Assert.Equal(0, v.Y, 4);
+            Assert.Equal(Math.Sqrt(3), v.Z, 4);
         }
     }
 }

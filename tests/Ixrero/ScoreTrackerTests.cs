@@ -25,6 +25,9 @@ namespace Tests.Ixrero
             Assert.Equal(new[] { "bob", "ann" }, again.GetScores(true, "level1").Select(r => r.Name).ToArray());
             Assert.Equal(3, again.GetScores(false, "level2")[0].Score);
             Assert.Null(again.GetScores(false, "level3"));
+            // a tracker not yet refreshed reads the file first
+            var unread = new ScoreTracker<BasicScoreRecord>(Path.Combine(folder, "no-server", "HighScore.xml"), local, 2);
+            Assert.Equal(2, unread.GetScores(false, "level1").Count);
         }
 
         [Fact]

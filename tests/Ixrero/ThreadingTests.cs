@@ -84,6 +84,12 @@ namespace Tests.Ixrero
             Assert.Equal(49, jobs.Last().AsyncState);
             Assert.False(jobs.Last().CompletedSynchronously);
             Assert.Throws<System.Exception>(() => jobs[0].Start());
+
+            // a job whose work throws (here, with no list to record in) still completes for those who wait on it
+            var failing = new RecordingJob(null, 1);
+            Assert.ThrowsAny<System.Exception>(() => failing.Start());
+            Assert.True(failing.AsyncWaitHandle.WaitOne(0));
+            Assert.True(failing.IsCompleted);
         }
 
         [Fact]

@@ -68,6 +68,8 @@ namespace Tests.Thrust
             Assert.Equal(ScoringData.Ranking.RANK_FIRST, scoring.SucceedPlayer(2));
             Assert.Equal(ScoringData.Ranking.RANK_THIRD, scoring.FailPlayer(0));
             Assert.False(scoring.AllPlayersFinished());
+            Assert.True(scoring.IsPlayerFinished(2));
+            Assert.False(scoring.IsPlayerFinished(1));
             Assert.Equal(ScoringData.Ranking.RANK_SECOND, scoring.SucceedPlayer(1));
             Assert.True(scoring.AllPlayersFinished());
 

@@ -217,7 +217,7 @@ namespace Fenvetia
         {
             try
             {
-                return float.Parse(str);
+                return float.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -244,7 +244,7 @@ namespace Fenvetia
         {
             try
             {
-                float f = float.Parse(str);
+                float f = float.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
 
                 f *= 32767;
                 f /= 376.99112F;

@@ -57,7 +57,7 @@ namespace Ixrero
                     LoadConnect(m_hashList[m_transmit_idx], false);
                     ouputStream.Write(m_connectLoadedHash);
                     Serialize(ouputStream, m_connectGlobalHighscores);
-                    m_connectGlobalHighscores.Clear();
+                    UnloadConnect();
                     m_transmit_idx++;
 
                     if (m_transmit_idx >= m_hashListCount)
@@ -89,7 +89,7 @@ namespace Ixrero
                     Dictionary<TTableId, ScoreTable> dict = Deserialize(inputStream, false, m_max_list_size);
                     newScores = Merge(m_connectGlobalHighscores, dict);
                     SaveConnect(hash, false);
-                    m_connectGlobalHighscores.Clear();
+                    UnloadConnect();
                 }
 
                 if (newScores && ag != null)
@@ -618,6 +618,7 @@ namespace Ixrero
                     string fn = m_fileContainerName + hidx.ToString();
 
                     FileContainer container = new FileContainer(fn);
+                    container.Load(false, ForceDeviceSelect);
                     SaveConnect(container);
                     container.Save(true, true, ForceDeviceSelect);
                     break;

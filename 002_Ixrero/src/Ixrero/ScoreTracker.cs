@@ -157,7 +157,7 @@ namespace Ixrero
         public List<RecordClass> GetScores( bool refreshFromServer, string groupIdentifier)
         {
             // get the scores from the server
-            if (refreshFromServer)
+            if (refreshFromServer || m_data == null)
             {
                 LoadScores();
             }

@@ -43,11 +43,11 @@ namespace MParticle
         public static Vector3 FromPolar(float speed, float angle, float angle_z)
         {
             Vector3 a = Vector3.Zero;
-            float speedOffset = (float)Math.Cos(angle_z) / speed;
+            float speedOffset = (float)Math.Cos(angle_z) * speed;
 
-            a.Z = (float)Math.Sin(angle_z) / speed;
-            a.X = (float)Math.Cos(angle) / speedOffset;
-            a.Y = (float)Math.Sin(angle) / speedOffset;
+            a.Z = (float)Math.Sin(angle_z) * speed;
+            a.X = (float)Math.Cos(angle) * speedOffset;
+            a.Y = (float)Math.Sin(angle) * speedOffset;
 
             return a;
         }
@@ -108,6 +108,7 @@ namespace MParticle
             if (loadAllContent)
             {
                 particles = new ParticleVertex[10000];
+                firstActiveParticle = firstNewParticle = firstFreeParticle = firstRetiredParticle = 0;
 
                 // Load the particle effect.
                 Effect effect = content.Load<Effect>("ParticleEffect");
@@ -118,9 +119,13 @@ namespace MParticle
                 // particle system. By cloning the effect, we prevent one particle system
                 // from stomping over the parameter settings of another.
 
+                if (particleEffect != null)
+                    particleEffect.Dispose();
                 particleEffect = effect.Clone(device);
                 parameters = particleEffect.Parameters;
 
+                if (vertexDeclaration != null)
+                    vertexDeclaration.Dispose();
                 vertexDeclaration = new VertexDeclaration(device,
                                                           ParticleVertex.VertexElements);
 
@@ -135,6 +140,8 @@ namespace MParticle
 
             int vertexBufferSize = ParticleVertex.SizeInBytes * particles.Length;
 
+            if (vertexBuffer != null)
+                vertexBuffer.Dispose();
             vertexBuffer = new VertexBuffer(device, vertexBufferSize, bufferUsage);
             vertexBuffer.SetData(particles);
         }
@@ -253,6 +260,7 @@ namespace MParticle
         public void ClearAllParticles()
         {
             particles = new ParticleVertex[10000];
+            firstActiveParticle = firstNewParticle = firstFreeParticle = firstRetiredParticle = 0;
             vertexBuffer.SetData(particles);
         }
 

@@ -769,7 +769,7 @@ namespace Thrust.Source
 			
 			public bool IsPlayerFinished( int playerId )
 			{
-				return( m_rankByPlayer[ playerId ] == Ranking.RANK_UNSET );
+				return( m_rankByPlayer[ playerId ] != Ranking.RANK_UNSET );
 			}
 			
 			public int GetOverallPosition( int playerId )

@@ -534,6 +534,7 @@ namespace Ixrero.IO
                         if( fileStream == null )
                         {
                             m_files[filename] = fileStream = new MyStream( this );
+                            SetDirty();
                             return fileStream;
                         }
                         else
@@ -617,6 +618,7 @@ namespace Ixrero.IO
             {
                 m_files[dest] = m_files[source];
                 m_files.Remove( source );
+                SetDirty();
                 return true;
             }
             else
@@ -632,6 +634,7 @@ namespace Ixrero.IO
             if( FileExists( filename ) )
             {
                 m_files.Remove( filename );
+                SetDirty();
                 return true;
             }
             else
@@ -655,20 +658,21 @@ namespace Ixrero.IO
         {
             if( folder.Exists )
             {
+                bool imported = true;
                 foreach( var entry in folder.GetFiles() )
                 {
-                    ImportFile( entry.FullName, Path.Combine( destRelPath, entry.Name ) );
+                    imported &= ImportFile( entry.FullName, Path.Combine( destRelPath, entry.Name ) );
                 }
 
                 if( recursive )
                 {
                     foreach( var entry in folder.GetDirectories() )
                     {
-                        ImportFolder( entry, Path.Combine( destRelPath, entry.Name ), true );
+                        imported &= ImportFolder( entry, Path.Combine( destRelPath, entry.Name ), true );
                     }
                 }
 
-                return true;
+                return imported;
             }
             else
             {

@@ -274,7 +274,13 @@ namespace Ixrero.LiveSharing
         {
             lock (this)
             {
-                m_session = NetworkSession.EndCreate(result);
+                try
+                {
+                    m_session = NetworkSession.EndCreate(result);
+                }
+                catch
+                {
+                }
 
                 if (m_session != null && m_state != ConnectionState.Disconnecting)
                 {
@@ -374,7 +380,7 @@ namespace Ixrero.LiveSharing
                             break;
                     }
 
-                    if (value == AllowedConnection.None)
+                    if (value == AllowedConnection.None && m_state != ConnectionState.Disconnecting)
                         m_state = ConnectionState.Disabled;
                     else if (m_state == ConnectionState.Disabled)
                         m_state = ConnectionState.Disconnected;

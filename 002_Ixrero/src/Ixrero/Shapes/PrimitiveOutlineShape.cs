@@ -96,6 +96,8 @@ namespace Ixrero.Shapes
 
             if (vectors.Count < 2)
             {
+                if (isLocal)
+                    spriteBatch.Dispose();
                 return;
             }
 

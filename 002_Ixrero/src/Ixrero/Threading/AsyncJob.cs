@@ -47,12 +47,17 @@ namespace Ixrero.Threading
         {
             if( !IsCompleted )
             {
-                // do the work
-                DoWork();
-
-                // no work after this..
-                IsCompleted = true;
-                m_waitHandle.Set();
+                try
+                {
+                    // do the work
+                    DoWork();
+                }
+                finally
+                {
+                    // no work after this..
+                    IsCompleted = true;
+                    m_waitHandle.Set();
+                }
             }
             else
             {

@@ -184,10 +184,14 @@ namespace Ixrero.Threading
                 return false;
             }
 
-            // get the copy of the actual value, since once we drop
-            // a node in this queue, no one has access to it, therefore
-            // we don't need to make any thread-safe things with it
+            // get the copy of the actual value; a dequeue that takes this
+            // node meanwhile clears it, so then we look at the new head
             item = head.m_next.m_data;
+
+            if( head != m_head )
+            {
+                return Peek( out item );
+            }
 
             return true;
         }

@@ -79,7 +79,7 @@ namespace Tests.Ixrero
             Assert.Empty(receiver.GetLocalHighscores("Level02"));
         }
 
-        private static HighscoresTable<string, global::Thrust.Source.ThrustsHighscore> Console(string name, int[] levels, int count)
+        private static HighscoresTable<string, global::Thrust.Source.ThrustsHighscore> SharingConsole(string name, int[] levels, int count)
         {
             var table = new HighscoresTable<string, global::Thrust.Source.ThrustsHighscore>(10, 10);
             table.RegisterContainerStart(name);
@@ -104,7 +104,7 @@ namespace Tests.Ixrero
             foreach (string name in new[] { "Far", "Near" })
             {
                 // a console with one map shared, none played: every packet is that map's stored table
-                var sender = Console("Sender" + name, levels, 1);
+                var sender = SharingConsole("Sender" + name, levels, 1);
                 Assert.True(sender.Load("Level01", false));
                 sender.AddHighscore("Level01", name, new global::Thrust.Source.ThrustsHighscore(7));
                 sender.Save("Level01", false);
@@ -113,7 +113,7 @@ namespace Tests.Ixrero
                 packets.Add(Packet(sender));
             }
 
-            var receiver = Console("Receiver", levels, 2);
+            var receiver = SharingConsole("Receiver", levels, 2);
             Assert.True(receiver.Load("Level01", false));
             receiver.AddHighscore("Level01", "Own", new global::Thrust.Source.ThrustsHighscore(5));
             receiver.Save("Level01", false);

@@ -38,13 +38,13 @@ namespace Ixrero
             m_max_local_list_size = MAX_LOCAL_LIST_SIZE;
         }
 
-        EventHandler<HighscoreEvent> ag;
+        EventHandler<HighscoreEvent> m_highscoresChanged;
         public event EventHandler<HighscoreEvent> HighscoresChanged
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add { ag += value; }
+            add { m_highscoresChanged += value; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove { ag -= value; }
+            remove { m_highscoresChanged -= value; }
         }
         
         public void Transmit(BinaryWriter ouputStream)
@@ -92,8 +92,8 @@ namespace Ixrero
                     UnloadConnect();
                 }
 
-                if (newScores && ag != null)
-                    ag(this, new HighscoreEvent(this, true));
+                if (newScores && m_highscoresChanged != null)
+                    m_highscoresChanged(this, new HighscoreEvent(this, true));
             }
         }
 
@@ -445,9 +445,9 @@ namespace Ixrero
                 {
                     changed = true; 
                 }
-                if (ag != null && changed)
+                if (m_highscoresChanged != null && changed)
                 {
-                    ag(this, new HighscoreEvent(this, false));
+                    m_highscoresChanged(this, new HighscoreEvent(this, false));
                 }
             }
         }
@@ -484,8 +484,8 @@ namespace Ixrero
 
             if (AddHighscore(m_globalHighscores, table, record, m_max_list_size))
             {
-                if (ag != null)
-                    ag(this, new HighscoreEvent(this, true));
+                if (m_highscoresChanged != null)
+                    m_highscoresChanged(this, new HighscoreEvent(this, true));
             }
         }
 

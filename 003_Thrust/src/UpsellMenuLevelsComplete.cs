@@ -24,8 +24,8 @@ namespace Thrust
         protected Texture2D[] OverlayImageTexture;
         protected int m_currentSelection;
 
-        private IRenderer m_hbgLogoRenderer;
-        private IRoot m_hbfLogo;
+        private IRenderer m_upsellRenderer;
+        private IRoot m_upsellAnimation;
 
         protected int m_highlightTimer = 0;
 
@@ -39,9 +39,9 @@ namespace Thrust
 
         public override void LoadContent()
         {
-            m_hbgLogoRenderer = new Renderer(Game1.Instance);
+            m_upsellRenderer = new Renderer(Game1.Instance);
 
-            m_hbfLogo = SwfTemplate.LoadSwf(Path.Combine(Game1.Instance.Content.RootDirectory, "Upsells\\Upsell_Final.swf")).Create(m_hbgLogoRenderer);
+            m_upsellAnimation = SwfTemplate.LoadSwf(Path.Combine(Game1.Instance.Content.RootDirectory, "Upsells\\Upsell_Final.swf")).Create(m_upsellRenderer);
 
             backgroundTexture = null;
 
@@ -50,7 +50,7 @@ namespace Thrust
 
         protected override void DrawInternal()
         {
-            m_hbfLogo.Draw();
+            m_upsellAnimation.Draw();
 
             if (m_video != null)
             {
@@ -62,7 +62,7 @@ namespace Thrust
         {
             Game1.MenuState ret = Game1.MenuState.MenuState_None;
 
-            m_hbfLogo.IsPlaying = (m_hbfLogo.CurrentFrame < m_hbfLogo.Definition.Frames.Count - 1);
+            m_upsellAnimation.IsPlaying = (m_upsellAnimation.CurrentFrame < m_upsellAnimation.Definition.Frames.Count - 1);
 
             
 
@@ -70,7 +70,7 @@ namespace Thrust
             {
                 m_video.Update(gameTime);
             }
-            m_hbfLogo.Update(((float)gameTime.ElapsedGameTime.TotalSeconds));
+            m_upsellAnimation.Update(((float)gameTime.ElapsedGameTime.TotalSeconds));
 
             if (PressedSelect())
             {

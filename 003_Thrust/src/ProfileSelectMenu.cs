@@ -100,7 +100,7 @@ namespace Thrust
                 return returnValue;
             if (nameToVerify != null)
             {
-                if (nameToVerify.Length <= 15)
+                if (nameToVerify.Length <= GameWork.NUM_CHARS_IN_NAME)
                 {
                     GameWork.Instance.CurrentPlayerName = nameToVerify;
                     if (GameWork.Instance.Profiles.AddName(nameToVerify))
@@ -116,7 +116,7 @@ namespace Thrust
                 else
                 {
                     string[] options = { "OK" };
-                    Guide.BeginShowMessageBox(PlayerIndex.One, "Invalid Name", "Your name must be no more than " + 15 + "characters",
+                    Guide.BeginShowMessageBox(PlayerIndex.One, "Invalid Name", "Your name must be no more than " + GameWork.NUM_CHARS_IN_NAME + "characters",
                                                 new List<String>(options), 0, MessageBoxIcon.Error, null, null);
                 }
                 nameToVerify = null;

@@ -462,7 +462,7 @@ namespace Thrust.Source
 			FileContainer container = new FileContainer(profilesContainer);
 			container.Load(false, false);
 
-			bool loaded = true;
+			bool notLoaded = true;
 			if (container.FileExists(profilesFilePath))
 			{
 				// Get a Stream for the directory of saved games
@@ -474,12 +474,12 @@ namespace Thrust.Source
 					{
 						XmlSerializer x = new XmlSerializer(typeof(ProfileList));
 						m_profiles = (x.Deserialize(reader) as ProfileList);
-						loaded = false;
+						notLoaded = false;
 					}
 					catch { }
 				}
 			}
-			if (loaded)
+			if (notLoaded)
 			{
 				m_profiles = new ProfileList();
 				return false;

@@ -28,8 +28,6 @@ namespace Thrust {
 			base.LoadContent();
 		}
 		protected override void DrawInternal() {
-			Viewport viewPort = Game1.Instance.GraphicsDevice.Viewport;
-			float posY = viewPort.Height / 2.3f;
 		}
 
 		private bool testUnlock() {

@@ -43,10 +43,6 @@ namespace Thrust
 
         protected override void DrawInternal()
         {
-            Viewport viewport = Game1.Instance.GraphicsDevice.Viewport;
-           
-            float textX = viewport.Height / 2.3f;
-            float textWidth = Game1.Instance.GraphicsDevice.Viewport.Width / 7;
         }
 
         protected override Game1.MenuState UpdateInternal(GameTime gameTime)

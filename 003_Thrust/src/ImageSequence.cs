@@ -18,7 +18,7 @@ namespace Thrust
             m_scale = scale;
             m_pos = pos;
             m_ticksPerFrame = ticksPerFrame;
-            string testfile = (string)firstImage.Clone();
+            string testfile = firstImage;
             int digitcount = 0;
 
             while (testfile[testfile.Length - 1] == '0')

@@ -46,8 +46,6 @@ namespace Thrust
             Viewport viewPort = Game1.Instance.GraphicsDevice.Viewport;
             middle = new Vector2(viewPort.Width / 2.0f, (Game1.Instance.GraphicsDevice.Viewport.Height / 5.0f) + (Game1.Instance.electrofied.LineSpacing * 11));
 
-            float halfWay = Game1.Instance.GraphicsDevice.Viewport.Height / 2.0f;
-
             for (int i = 0; i < m_strings.Length; i++)
             {
                 if (i == m_currentSelection)

@@ -147,9 +147,6 @@ namespace Thrust
 
         protected override void DrawInternal()
         {
-            int viewWidth = Game1.Instance.GraphicsDevice.Viewport.Width;
-            int viewHeight = Game1.Instance.GraphicsDevice.Viewport.Height;
-
             for (int j = 0; j < m_maxPlayers; ++j)
             {
                 if (GamePad.GetState((PlayerIndex)j).IsConnected)
@@ -175,7 +172,6 @@ namespace Thrust
                                             new Vector2(Game1.Instance.GraphicsDevice.Viewport.Width * (0.1f + m_playerOffsets[j].X),
                                                         Game1.Instance.GraphicsDevice.Viewport.Height * (0.1f + m_playerOffsets[j].Y) + Game1.Instance.electrofied.LineSpacing),
                                             Color.Red);
-                                        float lengthX = Game1.Instance.electrofied.MeasureString("Straight").X;
                                         break;
                                     case GameWork.OptionsData.ControlModeType.TRIGGERS_REVERSED:
                                         spriteBatch.DrawString(Game1.Instance.electrofied,
@@ -183,7 +179,6 @@ namespace Thrust
                                             new Vector2(Game1.Instance.GraphicsDevice.Viewport.Width * (0.1f + m_playerOffsets[j].X),
                                                         Game1.Instance.GraphicsDevice.Viewport.Height * (0.1f + m_playerOffsets[j].Y) + Game1.Instance.electrofied.LineSpacing),
                                             Color.Red);
-                                        float lengthY = Game1.Instance.electrofied.MeasureString("Reversed").X;
                                         break;
                                     case GameWork.OptionsData.ControlModeType.STICK_MODE:
                                         spriteBatch.DrawString(Game1.Instance.electrofied,
@@ -191,7 +186,6 @@ namespace Thrust
                                             new Vector2(Game1.Instance.GraphicsDevice.Viewport.Width * (0.1f + m_playerOffsets[j].X),
                                                         Game1.Instance.GraphicsDevice.Viewport.Height * (0.1f + m_playerOffsets[j].Y) + Game1.Instance.electrofied.LineSpacing),
                                             Color.Red);
-                                        float lengthZ = Game1.Instance.electrofied.MeasureString("Stick").X;
                                         break;
                                 }
 
@@ -217,7 +211,6 @@ namespace Thrust
                                     new Vector2(Game1.Instance.GraphicsDevice.Viewport.Width*(0.1f + m_playerOffsets[j].X),
                                                 Game1.Instance.GraphicsDevice.Viewport.Height*(0.25f + m_playerOffsets[j].Y) + Game1.Instance.electrofied.LineSpacing),
                                     Game1.Instance.SelectedColour);
-                                float length = Game1.Instance.electrofied.MeasureString(st).X;
 
                                 spriteBatch.Draw(m_YButton,
                                     new Vector2(Game1.Instance.GraphicsDevice.Viewport.Width * (0.1f + m_playerOffsets[j].X) - 30,

@@ -53,7 +53,6 @@ namespace Thrust {
 			float posX = Game1.Instance.GraphicsDevice.Viewport.Width / 7;
 			float playerTitlePosX = posX + 30f;
 			float playerControlsPosX = playerTitlePosX + 350;
-			float buttonHeight = 500.0f;
 
 			for (int i = 0; i < GameWork.Instance.TurnsMode.Players.Count+BUTTONS_ABOVE_PLAYERS; i++) {
 				Color colour = GameConstants.BUTTON_UNSELECTED;

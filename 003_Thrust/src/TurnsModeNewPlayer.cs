@@ -26,8 +26,6 @@ namespace Thrust {
 		protected override Game1.MenuState UpdateInternal(GameTime pTime) {
 			Game1.MenuState newState = Game1.MenuState.MenuState_None;
 
-			TurnsModeData.PlayerRecord player = GameWork.Instance.TurnsMode.CurrentPlayer;
-
 			if (IMenuScreen.PressedSelect()) {
                 if (m_currentSelection != 0)
                     newState = Game1.MenuState.MenuState_SinglePlayerSelect;

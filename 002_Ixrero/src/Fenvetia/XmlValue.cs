@@ -150,7 +150,7 @@ namespace Fenvetia
             int h = 0;
             for (int i = 0; i < c.Length; i++)
             {
-                int b = (int)c[i];
+                int b = c[i];
 
                 if (b > 64 && b < 71)
                 {

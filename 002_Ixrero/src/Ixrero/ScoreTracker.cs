@@ -122,7 +122,7 @@ namespace Ixrero
             // strip out duplicates that don't represent an improvement
             for (int i = 0; i < group.m_records.Count; ++i)
             {
-                RecordClass record = (RecordClass)group.m_records[i];
+                RecordClass record = group.m_records[i];
                 if (newRecord.GetKeyIdentifier() == record.GetKeyIdentifier())
                 {
                     recordExists = true;

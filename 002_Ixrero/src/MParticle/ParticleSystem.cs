@@ -160,7 +160,7 @@ namespace MParticle
                 XmlNode.ErrorOut = true;
                 settingsName = Asset.av("name").str;
                 settings.TextureName = Asset.e("texture").av("name").str;
-                settings.Duration = new TimeSpan(0, 0, 0, 0, (int)(((float)Asset.ev("life").ToInt() / 60f) * 1000f));
+                settings.Duration = new TimeSpan(0, 0, 0, 0, (int)((Asset.ev("life").ToInt() / 60f) * 1000f));
                 settings.Gravity = Asset.ev("gravity").ToVector3();
 
                 settings.MinStartColor = Asset.e("color").av("startMin").ToColor();

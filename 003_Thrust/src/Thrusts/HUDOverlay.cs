@@ -127,8 +127,8 @@ namespace Thrusts
 
                 Rectangle rect = new Rectangle(0, 0, (int)((m_texture.Width * DISTORTION_MAX) / 1.5), (int)((m_texture.Height * DISTORTION_MAX) / 1.5));
 
-                rect.X = (int)(Thrust.Game1.Instance.GraphicsDevice.Viewport.Width / 2) + (int)m_position.X - rect.Width / 2;
-                rect.Y = (int)(Thrust.Game1.Instance.GraphicsDevice.Viewport.Height / 2) + (int)m_position.Y - rect.Height / 2;
+                rect.X = Thrust.Game1.Instance.GraphicsDevice.Viewport.Width / 2 + (int)m_position.X - rect.Width / 2;
+                rect.Y = Thrust.Game1.Instance.GraphicsDevice.Viewport.Height / 2 + (int)m_position.Y - rect.Height / 2;
 
 
                 spriteBatch.Begin();
